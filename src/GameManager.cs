@@ -1,0 +1,30 @@
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+using TensorFlow;
+
+public class GameManager : MonoBehaviour
+{
+		private static GameManager s_instance;
+		public static GameManager Instance { get { return s_instance; } }
+		int m_gallerySize;
+		
+		void Awake ()
+		{
+				// The last GameManager to wake becomes the instance, so a second one in a scene
+				// replaces the first.
+				s_instance = this;
+
+				// Loads the model from the Android asset folder in Awake so it is ready before any
+				// Start runs.
+				TensorModel.loadModel("file:///android_asset/quickdraw_frozen_long_blacklist_strip_transformed.pb", "file:///android_asset/classes.txt");
+		}
+
+    // Start is called before the first frame update
+    void Start()
+    {
+       
+    }
+
+}
