@@ -223,9 +223,7 @@ public class DrawingDataParse : MonoBehaviour {
     public void Load(List<string> fileNames)
     {
         m_loadCount = 0;
-        // This is one less than the number of files. LoadSync compares with >=, so the
-        // load-finished event fires when the second-to-last file completes, not the last.
-        m_loadNeeded = fileNames.Count-1;
+        m_loadNeeded = fileNames.Count;
         for (int i = 0; i < fileNames.Count; i++)
         {
             LoadFiles(fileNames[i], false);

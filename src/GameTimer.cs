@@ -1,5 +1,6 @@
 using Core.Audio;
 using Core.Utils;
+using UI;
 using UnityEngine;
 
 /// <summary>
