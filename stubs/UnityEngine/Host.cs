@@ -84,17 +84,6 @@ namespace UnityEngine
             for (float t = 0f; t < seconds - deltaTime * 0.5f; t += deltaTime) Step(deltaTime);
         }
 
-        /// <summary>Steps frames until the condition holds; false if it never did within the time.</summary>
-        public static bool RunUntil(Func<bool> condition, float maxSeconds, float deltaTime = 1f / 30f)
-        {
-            for (float t = 0f; t < maxSeconds; t += deltaTime)
-            {
-                if (condition()) return true;
-                Step(deltaTime);
-            }
-            return condition();
-        }
-
         /// <summary>Destroys everything, clears the saved prefs and restarts the clock.</summary>
         public static void Reset()
         {
@@ -219,6 +208,7 @@ namespace UnityEngine
             try
             {
                 copy = CloneTree(original, map);
+            copy.name = original.name + "(Clone)";
                 foreach (KeyValuePair<object, object> pair in map.ToList())
                 {
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
@@ -232,7 +222,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Dictionary<object, object> map)
         {
-            GameObject copy = new GameObject(source.name + "(Clone)", source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
+            GameObject copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             copy.SetActive(source.activeSelf);
             map[source] = copy;
             map[source.transform] = copy.transform;
