@@ -1,5 +1,6 @@
 using System.Collections;
 using Core.Utils;
+using UnityEngine;
 
 /// <summary>
 /// The round: scores the player's right guesses, spends a skip on the skip button, and opens the
@@ -10,7 +11,7 @@ public class GameScreen : UI.Screen
     public static int ANALYTICS_SKIPS_USED;
     public static int ANALYTICS_CLEARS_USED;
 
-    [UnityEngine.SerializeField] private Kangaroo m_kangaroo;
+    [SerializeField] private Kangaroo m_kangaroo;
     private bool m_gameOver;
 
     protected override void Awake()

@@ -190,10 +190,7 @@ public class JobTests : GameTest
     [Fact]
     public void TheTutorialRunsBothHalvesThenStartsTheGame()
     {
-        SaveDataManager.SetInt("AB_GROUP", 0);
-        Open(false);
-        Find<StartScreen>().OnPlayPressed();
-        Host.Run(1.1f);
+        OpenTutorial(0);
         Text text = Scene.Get<Text>(Find<InteractiveTutorialScreen>(), "m_tutorialText");
         Stroke();
         Assert.Equal("The game will guess what you draw.", text.text);

@@ -172,19 +172,13 @@ public class RuleTests : GameTest
     [Fact]
     public void TheTutorialsHalvesFollowTheABGroup()
     {
-        SaveDataManager.SetInt("AB_GROUP", 1);
-        Open(false);
-        Find<StartScreen>().OnPlayPressed();
-        Host.Run(1.1f);
+        OpenTutorial(1);
         Stroke();
         Guess("apple");
         Assert.True(RunUntil(() => Find<GameScreen>() != null, 2.5f));
 
         Host.Reset();
-        SaveDataManager.SetInt("AB_GROUP", 2);
-        Open(false);
-        Find<StartScreen>().OnPlayPressed();
-        Host.Run(1.1f);
+        OpenTutorial(2);
         Assert.Equal(("smiley face", "sock"), (Pair().word1, Pair().word2));
         Assert.Equal("Draw one of the two words.", Scene.Get<Text>(Find<InteractiveTutorialScreen>(), "m_tutorialText").text);
     }
@@ -192,10 +186,7 @@ public class RuleTests : GameTest
     [Fact]
     public void TooManyWrongGuessesOrTheTimeLimitStopDrawingUntilClear()
     {
-        SaveDataManager.SetInt("AB_GROUP", 0);
-        Open(false);
-        Find<StartScreen>().OnPlayPressed();
-        Host.Run(1.1f);
+        OpenTutorial(0);
         InteractiveTutorialScreen tutorial = Find<InteractiveTutorialScreen>();
         Text text = Scene.Get<Text>(tutorial, "m_tutorialText");
         DrawingArea area = Scene.Get<DrawingArea>(tutorial, "m_drawingArea");

@@ -44,6 +44,15 @@ public abstract class GameTest
         Host.Step(0.1f);
     }
 
+    /// <summary>Opens the tutorial of an A/B group (0 both halves, 1 first, 2 second) and runs its ribbon in.</summary>
+    protected void OpenTutorial(int group)
+    {
+        SaveDataManager.SetInt("AB_GROUP", group);
+        Open(false);
+        Find<StartScreen>().OnPlayPressed();
+        Host.Run(1.1f);
+    }
+
     /// <summary>Presses Play and runs until the round's ribbon has come in and the game started.</summary>
     protected void PlayRound()
     {

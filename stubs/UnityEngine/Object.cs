@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return o != null; }
 
-        public override string ToString() { return name; }
-
         public static GameObject Instantiate(GameObject original, Transform parent)
         {
             return Host.Clone(original, parent);
@@ -64,7 +62,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)m_components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy { get { return m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         internal bool InScene { get { return !transform.Root.gameObject.m_isAsset && !m_destroyed; } }
