@@ -70,8 +70,7 @@ namespace Core.Ads
         public enum VideoResult
         {
             Finished,
-            Skipped,
-            Failed
+            Skipped
         }
 
         public bool m_adAvailable = true;

@@ -50,7 +50,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.realtimeSinceStartup += deltaTime;
 
             List<MonoBehaviour> behaviours = LiveComponents().OfType<MonoBehaviour>().Where(b => b.m_awoken).ToList();
             foreach (MonoBehaviour b in behaviours.Where(b => !b.m_started))
@@ -67,7 +66,7 @@ namespace UnityEngine
             {
                 foreach (Coroutine c in b.m_coroutines.ToList())
                 {
-                    if (!c.m_done && !b.m_destroyed && Time.frameCount >= c.m_resumeFrame && Time.time >= c.m_resumeTime) Advance(c);
+                    if (!c.m_done && Time.frameCount >= c.m_resumeFrame && Time.time >= c.m_resumeTime) Advance(c);
                 }
                 b.m_coroutines.RemoveAll(c => c.m_done);
             }
@@ -94,7 +93,6 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.time = 0f;
             Time.deltaTime = 0f;
-            Time.realtimeSinceStartup = 0f;
             SetMouse(false, Vector3.zero);
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }

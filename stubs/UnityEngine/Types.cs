@@ -83,7 +83,7 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
+        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; internal set; }
     }
 
@@ -139,7 +139,7 @@ namespace UnityEngine
             set { s_dataPath = value; }
         }
 
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "DrawItSave");
+        public static string persistentDataPath { get; } = Path.Combine(Path.GetTempPath(), "DrawItSave");
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
