@@ -40,7 +40,13 @@ public static class Program
         Object.FindObjectOfType<StartScreen>().OnPlayPressed();
         Run(1.5f);
         Draw();
-        Guess("cloud");
+        for (int i = 0; i < 5; i++) Guess("cloud");
+        InteractiveTutorialScreen tutorial = Object.FindObjectOfType<InteractiveTutorialScreen>();
+        Console.WriteLine("Tutorial: " + Scene.Get<UnityEngine.UI.Text>(tutorial, "m_tutorialText").text);
+        Console.WriteLine("> Clear");
+        tutorial.OnClearPressed();
+        Console.WriteLine("Tutorial: " + Scene.Get<UnityEngine.UI.Text>(tutorial, "m_tutorialText").text);
+        Draw();
         Guess(RibbonWord(1));
         Run(3.5f);
         Draw();

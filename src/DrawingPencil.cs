@@ -14,6 +14,7 @@ public class DrawingPencil : MonoBehaviour {
         // OnDestroy.
         GameEvents.StartedStroke += GameEventsStartedStroke;
         GameEvents.FinishedStroke += GameEventsFinishedStroke;
+        GameEvents.CorrectGuess += CorrectGuessHidePencil;
 
         m_visuals.SetActive(false);
     }
@@ -22,6 +23,7 @@ public class DrawingPencil : MonoBehaviour {
     {
         GameEvents.StartedStroke -= GameEventsStartedStroke;
         GameEvents.FinishedStroke -= GameEventsFinishedStroke;
+        GameEvents.CorrectGuess -= CorrectGuessHidePencil;
     }
 
 

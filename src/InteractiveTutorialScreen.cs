@@ -235,6 +235,10 @@ public class InteractiveTutorialScreen : UI.Screen {
         m_uiAnimator.PlayAnimation(ANIM_USECLEAR);
     }
 
+    public void OnClearPressed() {
+        GameEvents.SendClearPressed();
+    }
+
     /// <summary>
     /// m_keepDrawing is not stopped here; if it is still running it can switch the text to the
     /// keep-drawing message after the reset.

@@ -206,7 +206,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void ThePencilShowsWhileAStrokeIsDrawnAndFollowsThePointer()
+    public void ThePencilShowsWhileAStrokeIsDrawnFollowsThePointerAndHidesOnARightGuess()
     {
         PlayRound();
         DrawingPencil pencil = Find<DrawingPencil>();
@@ -216,6 +216,11 @@ public class JobTests : GameTest
         Assert.Equal((120f, 340f), (pencil.transform.position.x, pencil.transform.position.y));
         Host.SetMouse(false, new Vector3(120, 340, 0));
         Host.Run(0.1f);
+        Assert.False(pencil.m_visuals.activeSelf);
+        Host.SetMouse(true, new Vector3(200, 340, 0));
+        Host.Run(0.1f);
+        Assert.True(pencil.m_visuals.activeSelf);
+        Guess(Pair().word1);
         Assert.False(pencil.m_visuals.activeSelf);
     }
 

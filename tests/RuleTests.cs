@@ -197,7 +197,7 @@ public class RuleTests : GameTest
         Assert.False(area.Enabled);
         Assert.Equal("Press Clear and try again.", text.text);
 
-        GameEvents.SendClearPressed();
+        tutorial.OnClearPressed();
         Assert.True(area.Enabled);
         Assert.Equal("Draw the word on the ribbon!", text.text);
         Stroke();
