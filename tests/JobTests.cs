@@ -42,12 +42,7 @@ public class JobTests : GameTest
     {
         Open();
         DrawingDataParse parse = DrawingDataParse.Instance;
-        List<int> loadedWhenFinished = new List<int>();
-        Action handler = () => loadedWhenFinished.Add(parse.m_data.Count);
-        GameEvents.LoadFinished += handler;
-        parse.LoadDataForLevel();
-        Host.Run(0.5f);
-        GameEvents.LoadFinished -= handler;
+        List<int> loadedWhenFinished = LoadLevel();
 
         List<string> words = Enumerable.Range(0, 15).SelectMany(i => new[] { parse.GetWordPair(i).word1, parse.GetWordPair(i).word2 }).ToList();
         Assert.Equal(30, words.Distinct().Count());

@@ -24,12 +24,7 @@ public class RuleTests : GameTest
             Assert.Empty(Enumerable.Range(0, 15).SelectMany(i => new[] { parse.GetWordPair(i).word1, parse.GetWordPair(i).word2 }).Intersect(animals));
         }
         SaveDataManager.SetString("MUST_INCLUDE_WORD_PACK_CODE", "pack_animals");
-        List<int> loadedWhenFinished = new List<int>();
-        Action handler = () => loadedWhenFinished.Add(parse.m_data.Count);
-        GameEvents.LoadFinished += handler;
-        parse.LoadDataForLevel();
-        Host.Run(0.5f);
-        GameEvents.LoadFinished -= handler;
+        List<int> loadedWhenFinished = LoadLevel();
         Assert.Equal(new[] { "lion", "octopus" }, new[] { parse.GetWordPair(0).word1, parse.GetWordPair(1).word1 });
         Assert.Equal(new[] { 30 }, loadedWhenFinished);
         Assert.Equal(string.Empty, SaveDataManager.GetString("MUST_INCLUDE_WORD_PACK_CODE"));

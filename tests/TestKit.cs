@@ -68,6 +68,19 @@ public abstract class GameTest
         Host.Step(0.1f);
     }
 
+    /// <summary>Loads a level's drawings; the number of sets loaded each time LoadFinished came.</summary>
+    protected static List<int> LoadLevel()
+    {
+        DrawingDataParse parse = DrawingDataParse.Instance;
+        List<int> loadedWhenFinished = new List<int>();
+        Action handler = () => loadedWhenFinished.Add(parse.m_data.Count);
+        GameEvents.LoadFinished += handler;
+        parse.LoadDataForLevel();
+        Host.Run(0.5f);
+        GameEvents.LoadFinished -= handler;
+        return loadedWhenFinished;
+    }
+
     protected static DrawingDataParse.WordPair Pair()
     {
         return Scene.Get<DrawingDataParse.WordPair>(Find<Ribbon>(), "m_currentWordPair");
