@@ -42,10 +42,11 @@ public static class Program
         Draw();
         for (int i = 0; i < 5; i++) Guess("cloud");
         InteractiveTutorialScreen tutorial = Object.FindObjectOfType<InteractiveTutorialScreen>();
-        Console.WriteLine("Tutorial: " + Scene.Get<UnityEngine.UI.Text>(tutorial, "m_tutorialText").text);
+        UnityEngine.UI.Text tutorialText = Scene.Get<UnityEngine.UI.Text>(tutorial, "m_tutorialText");
+        Console.WriteLine("Tutorial: " + tutorialText.text);
         Console.WriteLine("> Clear");
         tutorial.OnClearPressed();
-        Console.WriteLine("Tutorial: " + Scene.Get<UnityEngine.UI.Text>(tutorial, "m_tutorialText").text);
+        Console.WriteLine("Tutorial: " + tutorialText.text);
         Draw();
         Guess(RibbonWord(1));
         Run(3.5f);
