@@ -475,6 +475,7 @@ public class AutoDrawingPlayer : MonoBehaviour
         m_drawTime = 0f;
         m_startDrawing = true;
         m_data = DrawingDataParse.Instance.GetData(ref m_playerConfig);
+        ConfigState();
         DataManipulate();
         StartCoroutine(StartDelay());
     }
@@ -535,15 +536,15 @@ public class AutoDrawingPlayer : MonoBehaviour
         totalPer += m_playerConfig.aiControl.percentageToClear;
         totalPer += m_playerConfig.aiControl.percentageToSkip;
  
-        // A roll from 0 to the sum of the clear and skip weights. CLEAR wins when the roll is at
-        // or below the clear weight. SKIP is then tested against its own weight, not against a
-        // running total. A zero weight never selects its state.
-        float randomNumber = UnityEngine.Random.Range(0f, totalPer);
+        // A roll from 0 to 100. CLEAR wins when the roll is at or below the clear percentage, SKIP
+        // when it is at or below the running total of both, and PASS takes the rest. A zero
+        // percentage never selects its state.
+        float randomNumber = UnityEngine.Random.Range(0f, 100f);
         if(randomNumber <= m_playerConfig.aiControl.percentageToClear && !Mathf.Approximately(m_playerConfig.aiControl.percentageToClear, 0f))
         {
             m_playerConfig.state = DrawingState.CLEAR;
         }
-        else if(randomNumber <= m_playerConfig.aiControl.percentageToSkip && !Mathf.Approximately(m_playerConfig.aiControl.percentageToSkip, 0f))
+        else if(randomNumber <= totalPer && !Mathf.Approximately(m_playerConfig.aiControl.percentageToSkip, 0f))
         {
             m_playerConfig.state = DrawingState.SKIP;
         }

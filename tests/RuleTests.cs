@@ -73,18 +73,21 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void BotsClearSkipOrPassByTheirControlsWeights()
+    public void BotsClearSkipOrPassByTheirControlsPercentagesAndRollAgainAfterASkip()
     {
-        foreach ((float clear, float skip, AutoDrawingPlayer.DrawingState state) in new[] {
-            (10f, 0f, AutoDrawingPlayer.DrawingState.CLEAR), (0f, 10f, AutoDrawingPlayer.DrawingState.SKIP), (0f, 0f, AutoDrawingPlayer.DrawingState.PASS) })
+        foreach ((float clear, float skip, AutoDrawingPlayer.DrawingState[] states) in new[] {
+            (100f, 0f, new[] { AutoDrawingPlayer.DrawingState.CLEAR }), (0f, 0f, new[] { AutoDrawingPlayer.DrawingState.PASS }),
+            (50f, 50f, new[] { AutoDrawingPlayer.DrawingState.CLEAR, AutoDrawingPlayer.DrawingState.SKIP }), (0f, 100f, new[] { AutoDrawingPlayer.DrawingState.SKIP }) })
         {
             Host.Reset();
             m_root = null;
             Open();
             SetControls(clear, skip);
             PlayRound();
-            Assert.All(BotConfigs(), c => Assert.Equal(state, c.state));
+            Assert.All(BotConfigs(), c => Assert.Contains(c.state, states));
         }
+        SetControls(0f, 0f);
+        Assert.True(RunUntil(() => BotConfigs().All(c => c.state == AutoDrawingPlayer.DrawingState.PASS), 15f));
     }
 
     [Fact]
