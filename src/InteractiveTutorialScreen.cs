@@ -239,14 +239,15 @@ public class InteractiveTutorialScreen : UI.Screen {
         GameEvents.SendClearPressed();
     }
 
-    /// <summary>
-    /// m_keepDrawing is not stopped here; if it is still running it can switch the text to the
-    /// keep-drawing message after the reset.
-    /// </summary>
     private void GameEvents_ClearPressed() {
         if (m_timeLimit != null) {
             StopCoroutine(m_timeLimit);
             m_timeLimit = null;
+        }
+
+        if (m_keepDrawing != null) {
+            StopCoroutine(m_keepDrawing);
+            m_keepDrawing = null;
         }
 
         // Setting -10 gives the player ten extra wrong guesses beyond the configured limit before

@@ -209,6 +209,12 @@ public class RuleTests : GameTest
         Assert.True(area.Enabled);
         Host.Run(1.5f);
         Assert.False(area.Enabled);
+
+        tutorial.OnClearPressed();
+        Stroke();
+        tutorial.OnClearPressed();
+        Host.Run(7.5f);
+        Assert.Equal("Draw the word on the ribbon!", text.text);
     }
 
     [Fact]
