@@ -456,12 +456,11 @@ public class ResultsScreen : UI.Screen
     //Once the video is complete
     public void WatchVideoForSkipsCallback(AdsManager.VideoResult result)
     {
+        // The normal coins are paid whatever the video's result; a finished video adds the skips.
+        AwardCoins();
         if(result == AdsManager.VideoResult.Finished)
         {
-            // Taking the skip offer pays the skips and the normal coins; no other coin payment
-            // happens on this path.
             AwardSkips();
-			AwardCoins();
 
             int skipsAfter = MonoSingleton<BankManager>.Instance.GetCurrencyBalance("skip");
             List<Dispatcher.Param> analyticsParams = new List<Dispatcher.Param>();

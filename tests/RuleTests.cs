@@ -141,7 +141,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void DoubleCoinsArePaidTwiceOnlyOnAFinishedVideo()
+    public void CoinsAreDoubledOnlyOnAFinishedVideoAndPaidOnceOtherwise()
     {
         Open();
         GameScores.playerScore = 4;
@@ -154,6 +154,10 @@ public class RuleTests : GameTest
         AdsManager.Instance.m_videoResult = AdsManager.VideoResult.Skipped;
         Find<ResultsScreen>().OnExtraCoinsPressed();
         Assert.Equal(100 + 3 * earned, Balance("coin"));
+
+        Results();
+        Find<ResultsScreen>().OnExtraSkipsPressed();
+        Assert.Equal((100 + 4 * earned, 3), (Balance("coin"), Balance("skip")));
     }
 
     [Fact]
