@@ -248,9 +248,9 @@ public class OpponentManager : BaseBehaviour {
 
         playerScore = ResultsScreen.GetScore(playerPos, playerScore);
 
-        // Raising this event loops back into LevelComplete, so every game's raw score enters the
-        // queue.
-        GameEvents.SendPlayerScoreGiven(GameScores.playerScore);
+        // Raising this event loops back into LevelComplete, so every game's position-adjusted
+        // score enters the queue.
+        GameEvents.SendPlayerScoreGiven(playerScore);
     }
 
     private int[] GetDefaultScoreQueue() {

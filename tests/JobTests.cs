@@ -157,7 +157,7 @@ public class JobTests : GameTest
         GameEvents.GameOver -= handler;
         Assert.Equal(bots, new[] { GameScores.ai1Score, GameScores.ai2Score, GameScores.ai3Score });
         Assert.True(bots.Sum() > 0);
-        Assert.Equal(1f, OpponentManager.GetAverageScoreForDebug());
+        Assert.Equal(ResultsScreen.GetScore(1 + bots.Count(score => score > 1), 1), OpponentManager.GetAverageScoreForDebug());
     }
 
     [Fact]
@@ -170,15 +170,15 @@ public class JobTests : GameTest
         Results();
         ResultsScreen results = Find<ResultsScreen>();
         Assert.Equal(new[] { "Ana", "You", "Cy", "Bo" }, new[] { "first", "second", "third", "forth" }.Select(p => Scene.Get<Text>(results, "m_" + p + "PlaceName").text));
-        Assert.Equal("74", results.m_firstPlaceCoins.text);
-        Assert.Equal("50", results.m_playerEarnings.text);
+        Assert.Equal("7", results.m_firstPlaceCoins.text);
+        Assert.Equal("5", results.m_playerEarnings.text);
         Assert.Equal(1, SaveDataManager.GetInt("GAMES_PLAYED", 0));
         Host.Run(2.5f);
         Assert.Equal(50, SaveDataManager.GetInt("XP_TOTAL", 0));
         Assert.True(results.m_continueButtonText.enabled);
         results.OnContinuePressed();
         Host.Step(0.1f);
-        Assert.Equal(150, Balance("coin"));
+        Assert.Equal(105, Balance("coin"));
         Assert.NotNull(Find<StartScreen>());
     }
 
