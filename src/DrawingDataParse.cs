@@ -126,14 +126,16 @@ public class DrawingDataParse : MonoBehaviour {
             int count = WORDS_FOR_GAME;
             int found = 0;
             // Pairs are taken from consecutive sorted entries, two at a time, until 15 pairs
-            // exist. A pair is skipped if it repeats a word from the previous accepted pair. This
-            // needs at least 30 candidate words, or indexing runs past the list.
-            while (found < count)
+            // exist or the list runs out. A pair is skipped if it repeats a word from the previous
+            // accepted pair.
+            while (found < count && index + 1 < wordSorts.Count)
             {
                 if ((wordSorts[index].word != word1) && (wordSorts[index].word != word2)
                      && (wordSorts[index + 1].word != word1) && (wordSorts[index + 1].word != word2))
                 {
                     m_wordPairsThisLevel.Add(new DrawingDataParse.WordPair(wordSorts[index].word, wordSorts[index + 1].word));
+                    word1 = wordSorts[index].word;
+                    word2 = wordSorts[index + 1].word;
                     found += 2;
                 }
                 index += 2;
@@ -205,7 +207,7 @@ public class DrawingDataParse : MonoBehaviour {
         GetWordPairsForThisGame();
 
         List<string> data = new List<string>();
-        for (int i = 0, found = WORD_PAIRS_FOR_GAME; i < found; i++)
+        for (int i = 0, found = WORD_PAIRS_FOR_GAME; i < found && i < m_wordPairsThisLevel.Count; i++)
         {
             data.Add(m_wordPairsThisLevel[i].word1);
             data.Add(m_wordPairsThisLevel[i].word2);

@@ -57,14 +57,14 @@ public class Ribbon : MonoBehaviour
     //Once the ribbon has been instantiated
     private void Start()
     {
-        //Grab the first set of words from the data
-        GrabNextWords();
-
         //Get single word setting
         DrawItServerObject.DrawItGameSettings set = DrawItGameSettingsManager.Instance.GetGameSettings();
         // Single-word mode from a tutorial set before Start is kept even when the game setting is
         // off.
         m_singleWord = m_singleWord || set.gameplay.singleWordOption;
+
+        //Grab the first set of words from the data
+        GrabNextWords();
 
         if (m_singleWord)
         {

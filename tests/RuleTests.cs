@@ -28,6 +28,10 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { "lion", "octopus" }, new[] { parse.GetWordPair(0).word1, parse.GetWordPair(1).word1 });
         Assert.Equal(new[] { 30 }, loadedWhenFinished);
         Assert.Equal(string.Empty, SaveDataManager.GetString("MUST_INCLUDE_WORD_PACK_CODE"));
+
+        WordsManager.Instance.GetPack("pack_everyday").constantNames = new[] { "apple", "sock", "cake", "cup", "truck", "tornado" };
+        Assert.Equal(new[] { 6 }, LoadLevel());
+        Assert.Equal(parse.GetWordPair(0), parse.GetWordPair(3));
     }
 
     [Fact]
