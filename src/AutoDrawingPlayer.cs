@@ -531,7 +531,6 @@ public class AutoDrawingPlayer : MonoBehaviour
         // the AI settings.
         m_decisionTimer = UnityEngine.Random.Range(m_playerConfig.aiControl.decisionMinPercent, m_playerConfig.aiControl.decisionMaxPercent);
 
-        DrawItServerObject.DrawItGameSettings gameSettings = DrawItGameSettingsManager.Instance.GetGameSettings();
         float totalPer = 0f;
         totalPer += m_playerConfig.aiControl.percentageToClear;
         totalPer += m_playerConfig.aiControl.percentageToSkip;

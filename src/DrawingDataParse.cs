@@ -186,8 +186,6 @@ public class DrawingDataParse : MonoBehaviour {
 
     public void LoadInterativeTutorialData(string word1, string word2)
     {
-        List<WordSort> wordSorts = new List<WordSort>();
-
         if (m_wordPairsThisLevel == null)
         {
             m_wordPairsThisLevel = new List<WordPair>();

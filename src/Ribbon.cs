@@ -95,9 +95,6 @@ public class Ribbon : MonoBehaviour
     //Handle ribbon sliding off
     private void HandleTriggerSkipWord()
     {
-        //Get single word setting
-        DrawItServerObject.DrawItGameSettings set = DrawItGameSettingsManager.Instance.GetGameSettings();
-
         if (m_singleWord)
         {
             m_uiAnimator.PlayAnimation(ANIM_RIBBONSKIPPEDSINGLE);
@@ -161,7 +158,6 @@ public class Ribbon : MonoBehaviour
         SaveDataManager.SetInt("TIMES_WORD_USED_", wa1.m_wordID, howMany + 1);
 
         //Check if single word
-        DrawItServerObject.DrawItGameSettings set = DrawItGameSettingsManager.Instance.GetGameSettings();
         if (!m_singleWord)
         {
             //Increment times word used
@@ -191,8 +187,6 @@ public class Ribbon : MonoBehaviour
     {
         if (m_canRecieveGuesses)
         {
-            DrawItServerObject.DrawItGameSettings set = DrawItGameSettingsManager.Instance.GetGameSettings();
-
             if (m_singleWord)
             {
                 //Check for success
@@ -230,8 +224,6 @@ public class Ribbon : MonoBehaviour
     /// </summary>
     public bool IsCorrectGuess(string guess)
     {
-        DrawItServerObject.DrawItGameSettings set = DrawItGameSettingsManager.Instance.GetGameSettings();
-
         if (m_singleWord)
         {
             //Check for success
