@@ -87,7 +87,7 @@ public class DrawingDataParse : MonoBehaviour {
         System.Random rand = new System.Random();
 
         string packcode = SaveDataManager.GetString("MUST_INCLUDE_WORD_PACK_CODE", String.Empty);
-        string packcode_spin_a_gain = SaveDataManager.GetString("MUST_INCLUDE_WORD_PACK_CODE_SPIN_AGAIN", String.Empty);
+        string packcodeSpinAgain = SaveDataManager.GetString("MUST_INCLUDE_WORD_PACK_CODE_SPIN_AGAIN", String.Empty);
 
         //We need all recommended words
         List<InventoryItem> wordPacks = InventoryItemManager.Instance.GetInventoryItemsByCategory("word_packs");
@@ -100,7 +100,7 @@ public class DrawingDataParse : MonoBehaviour {
             {
                 DrawItServerObject.WordPacks.Pack ws = WordsManager.Instance.GetPack(pack.code);
 
-                if ((ws != null) && (ws.inventoryItemCode != packcode) && (ws.inventoryItemCode != packcode_spin_a_gain))
+                if ((ws != null) && (ws.inventoryItemCode != packcode) && (ws.inventoryItemCode != packcodeSpinAgain))
                 {
                     for (int i = 0; i < ws.constantNames.Length; i++)
                     {
@@ -145,9 +145,9 @@ public class DrawingDataParse : MonoBehaviour {
             // Words from the forced packs replace word1 in the first pairs: first the spin-again
             // pack, then the must-include pack. Each pack must have at least two names. The pack
             // codes are reset after one use.
-            if (!string.IsNullOrEmpty(packcode_spin_a_gain))
+            if (!string.IsNullOrEmpty(packcodeSpinAgain))
             {
-                DrawItServerObject.WordPacks.Pack pack = WordsManager.Instance.GetPack(packcode_spin_a_gain);
+                DrawItServerObject.WordPacks.Pack pack = WordsManager.Instance.GetPack(packcodeSpinAgain);
                 DrawingDataParse.WordPair wp1 = m_wordPairsThisLevel[posIndex];
                 wp1.word1 = pack.constantNames[0];
                 posIndex++;

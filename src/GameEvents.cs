@@ -98,27 +98,27 @@ public class GameEvents
 			List<DrawingGuess> guesses = JsonConvert.DeserializeObject<List<DrawingGuess>>(drawGuesses);
 			// A JSON null makes the list null and this loop throws; an empty array raises
 			// DrawGuess with an empty list.
-			foreach (DrawingGuess drawGess in guesses) {
+			foreach (DrawingGuess drawGuess in guesses) {
 				// Both "van" and "pickup truck" become "truck", so the list can hold several
 				// entries with the same name. Labels not listed here pass through unchanged.
-				switch (drawGess.name) {
+				switch (drawGuess.name) {
 					case "birthday cake":
-						drawGess.name = "cake";
+						drawGuess.name = "cake";
 						break;
 					case "face":
-						drawGess.name = "smiley face";
+						drawGuess.name = "smiley face";
 						break;
 					case "coffee cup":
-						drawGess.name = "cup";
+						drawGuess.name = "cup";
 						break;
 					case "hurricane":
-						drawGess.name = "tornado";
+						drawGuess.name = "tornado";
 						break;
 					case "van":
-						drawGess.name = "truck";
+						drawGuess.name = "truck";
 						break;
 					case "pickup truck":
-						drawGess.name = "truck";
+						drawGuess.name = "truck";
 						break;
 				}
 			}
