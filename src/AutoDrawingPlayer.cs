@@ -414,14 +414,12 @@ public class AutoDrawingPlayer : MonoBehaviour
 
     Vector2 LineRenderPos()
     {
-        Vector2 v = new Vector2(GetCurrentX(), GetCurrentY());
-        return v;
+        return new Vector2(GetCurrentX(), GetCurrentY());
     }
 
     Vector2 NextLineRenderPos()
     {
-        Vector2 v = new Vector2(GetNextXPos(), GetNextYPos());
-        return v;
+        return new Vector2(GetNextXPos(), GetNextYPos());
     }
 
     int GetCurrentStrokeCount()

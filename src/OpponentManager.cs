@@ -334,7 +334,6 @@ public class OpponentManager : BaseBehaviour {
     }
 
     private DrawItGameSettings GetSettings() {
-        DrawItGameSettings gameSettings = DrawItGameSettingsManager.Instance.GetGameSettings();
-        return gameSettings;
+        return DrawItGameSettingsManager.Instance.GetGameSettings();
     }
 }
